@@ -1,11 +1,9 @@
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using Microsoft.WindowsCE.Forms;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
-using Microsoft.WindowsMobile.Status;
 
 
 namespace eMobile 

@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using eMobile;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace quaviNex.Tests
+{
+    // The sample installation in data/, started once as the program starts it (its device tables are static).
+    static class Installation
+    {
+        public static readonly String DataPath =
+            Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../data/"));
+
+        public static readonly Form1 Main = new Form1(DataPath);
+
+        public static ComboBox Combo(String name)
+        {
+            return (ComboBox)Main.RE.Controls[name];
+        }
+    }
+}

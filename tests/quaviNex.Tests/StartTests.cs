@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Linq;
+using eMobile;
+using Xunit;
+
+namespace quaviNex.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void StartListsTheDevicesAndTheChosenDevicesEvents()
+        {
+            var devices = Installation.Combo("DeviceName");
+            var events = Installation.Combo("EventName");
+            Assert.Equal(new object[] { "Programs - P", "Scenes - S", "Living Room" }, devices.Items.Cast<object>());
+
+            devices.SelectedIndex = 2;
+            Assert.Equal(new object[] { "Ceiling Light On", "Ceiling Light Off", "Heating On", "Heating Off" }, events.Items.Cast<object>());
+            Assert.Equal(4, Installation.Combo("DirectEvent").Items.Count);
+
+            devices.SelectedIndex = 0;
+            Assert.Empty(events.Items.Cast<object>());
+        }
+
+        [Fact]
+        public void CommManagerIsKnownByItsTypeLineAndNamesItsFolderByAddress()
+        {
+            String dev = Path.GetTempFileName();
+            File.WriteAllText(dev, "Gate\n0\n254\nCM\n" + new String('\n', 67));
+            var cm = new StatusCommManager(dev, Form1.enc);
+            Assert.True(cm.IsCommManager);
+            Assert.Equal("000254", cm.DevAdr);
+
+            File.WriteAllText(dev, "Gate\n12\n3\nRM\n" + new String('\n', 67));
+            cm = new StatusCommManager(dev, Form1.enc);
+            Assert.False(cm.IsCommManager);
+            Assert.Equal("012003", cm.DevAdr);
+            File.Delete(dev);
+        }
+    }
+}
