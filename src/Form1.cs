@@ -227,7 +227,7 @@ namespace eMobile
 			{
 				bt=(byte)((dayofm&3)<<6);
 				STR[0]=(byte)(min&0x3f|bt); 
-				bt=(byte)((dayofm>>2)<<6);
+				bt=(byte)((dayofm>>2)<<5);
 				STR[1]=(byte)(hour&0x1f|bt); 
 				bt=(byte)((month&0x0f)<<3);
 				STR[2]=(byte)(dayofw&0x07|bt);

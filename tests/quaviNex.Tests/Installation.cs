@@ -20,5 +20,14 @@ namespace quaviNex.Tests
         {
             return (ComboBox)Main.RE.Controls[name];
         }
+
+        // the events that the next submission carries
+        public static byte[] Queued()
+        {
+            byte[] buf = EventsToSend.AppendEventToWiFiSubmit();
+            byte[] events = new byte[buf[0]];
+            Array.Copy(buf, 1, events, 0, buf[0]);
+            return events;
+        }
     }
 }
