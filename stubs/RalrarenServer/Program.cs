@@ -1,6 +1,8 @@
 // Stand-in for the controllers' server that RalrarenTCP connects to (the installation's server, which commands
 // the controllers and can't be had here). It speaks the protocol as RalrarenTCP's client side expects it:
-// the challenge-response login, event submission (each event printed as one line of hex on standard output).
+// the challenge-response login, event submission (each event printed as one line of hex on standard output)
+// and status: each frame of the status-frames file (one a line, hex: address high, address low, status bytes)
+// sent as a length byte and the frame, about once a second, the file re-read each round.
 // Usage: mono RalrarenServer.exe <port> [status-frames file]      (listens on 127.0.0.1 only)
 using System;
 using System.IO;
@@ -17,8 +19,11 @@ namespace RalrarenServer
         // response byte i = challenge byte i ^ HashTable[a] ^ HashTable[b]
         static readonly int[,] ResponseKeys = { { 8, 3 }, { 7, 1 }, { 6, 2 }, { 5, 4 }, { 1, 6 }, { 7, 3 } };
 
+        static String FramesFile;
+
         public static void Main(string[] args)
         {
+            FramesFile = args.Length > 1 ? args[1] : null;
             TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
             listener.Start();
             Console.WriteLine("listening on 127.0.0.1:" + args[0]);
@@ -47,11 +52,30 @@ namespace RalrarenServer
                 }
                 stream.WriteByte(0x3e);
                 int n = stream.ReadByte();
-                byte[] events = ReadFully(stream, n);
-                for (int i = 0; i + 10 <= n; i += 10)
-                    Console.WriteLine(BitConverter.ToString(events, i, 10).Replace("-", ""));
-                stream.WriteByte(0x2b);
-                stream.ReadByte();
+                if (n != 1)     // 1 asks for status; else the byte count of the events that follow
+                {
+                    byte[] events = ReadFully(stream, n);
+                    for (int i = 0; i + 10 <= n; i += 10)
+                        Console.WriteLine(BitConverter.ToString(events, i, 10).Replace("-", ""));
+                    stream.WriteByte(0x2b);
+                    if (stream.ReadByte() != 1)     // the client's mode: 1 stays for status
+                        return;
+                }
+                while (!client.Client.Poll(0, SelectMode.SelectRead))     // until the client's 0 or its leaving
+                {
+                    if (File.Exists(FramesFile))
+                        foreach (String line in File.ReadAllLines(FramesFile))
+                        {
+                            String hex = line.Replace(" ", "");
+                            byte[] frame = new byte[hex.Length / 2 + 1];
+                            frame[0] = (byte)(hex.Length / 2);
+                            for (int i = 1; i < frame.Length; i++)
+                                frame[i] = Convert.ToByte(hex.Substring(i * 2 - 2, 2), 16);
+                            if (frame[0] > 0)
+                                stream.Write(frame, 0, frame.Length);
+                        }
+                    Thread.Sleep(1000);
+                }
             }
             catch (IOException)
             {

@@ -6,12 +6,21 @@ namespace quaviNex.Tests
 {
     public class EventsToSendTests
     {
+        // the events that the next submission carries
+        public static byte[] Queued()
+        {
+            byte[] buf = EventsToSend.AppendEventToWiFiSubmit();
+            byte[] events = new byte[buf[0]];
+            Array.Copy(buf, 1, events, 0, buf[0]);
+            return events;
+        }
+
         [Fact]
         public void DirectEventIsDecodedFromHexAndTakesTheScheduleBytes()
         {
             EventsToSend.InitEventsToSend();
             Assert.True(EventsToSend.AddEventToList("Heating On", "00010102a1B2c3FFFFFF", new byte[] { 7, 8, 9 }));
-            Assert.Equal(new byte[] { 0, 1, 1, 2, 0xa1, 0xb2, 0xc3, 7, 8, 9 }, Installation.Queued());
+            Assert.Equal(new byte[] { 0, 1, 1, 2, 0xa1, 0xb2, 0xc3, 7, 8, 9 }, Queued());
         }
 
         [Theory]
@@ -21,7 +30,7 @@ namespace quaviNex.Tests
         {
             EventsToSend.InitEventsToSend();
             Assert.False(EventsToSend.AddEventToList("Bad", line, new byte[3]));
-            Assert.Empty(Installation.Queued());
+            Assert.Empty(Queued());
         }
 
         [Fact]
@@ -31,19 +40,19 @@ namespace quaviNex.Tests
             for (byte i = 0; i < 30; i++)
                 EventsToSend.AddEventToList("E" + i, new byte[] { i, 0, 0, 0, 0, 0, 0, 0xee, 0xee, 0xee }, new byte[3]);
 
-            byte[] first = Installation.Queued();
+            byte[] first = Queued();
             Assert.Equal(240, first.Length);
             Assert.Equal(23, first[230]);
             Assert.Equal(0, first[9]);
             EventsToSend.AddEventToList("Late", new byte[] { 99, 0, 0, 0, 0, 0, 0 }, new byte[3]);
             EventsToSend.RemoveSentEventFromQueue();
 
-            byte[] second = Installation.Queued();
+            byte[] second = Queued();
             Assert.Equal(70, second.Length);
             Assert.Equal(24, second[0]);
             Assert.Equal(99, second[60]);
             EventsToSend.RemoveSentEventFromQueue();
-            Assert.Empty(Installation.Queued());
+            Assert.Empty(Queued());
         }
     }
 }

@@ -26,7 +26,7 @@ namespace quaviNex.Tests
                 Assert.True(RE.AppendEventFromRunCommand());
                 Assert.Equal("OK Sending WiFi", StandIn.Send());
                 Assert.Equal("00010102010000000000", server.NextLine());
-                Assert.Empty(Installation.Queued());
+                Assert.Empty(EventsToSendTests.Queued());
 
                 Choose("Ceiling Light Off");
                 ((RadioButton)RE.Controls["radioButton3"]).Checked = true;
@@ -38,7 +38,7 @@ namespace quaviNex.Tests
                 Assert.True(RE.AppendEventFromRunCommand());
                 Assert.Equal("OK Sending WiFi", StandIn.Send());
                 Assert.Equal("000101000000001EA71A", server.NextLine());
-                Assert.Empty(Installation.Queued());
+                Assert.Empty(EventsToSendTests.Queued());
             }
         }
 
@@ -50,7 +50,7 @@ namespace quaviNex.Tests
             ((RadioButton)RE.Controls["radioButton2"]).Checked = true;
             ((DateTimePicker)RE.Controls["dateTimePicker1"]).Value = new DateTime(DateTime.Now.Year, 11, 5, 22, 15, 0);
             Assert.True(RE.AppendEventFromRunCommand());
-            Assert.Equal(new byte[] { 0, 1, 1, 2, 0, 0, 0, 0x4f, 0x36, 0x58 }, Installation.Queued());
+            Assert.Equal(new byte[] { 0, 1, 1, 2, 0, 0, 0, 0x4f, 0x36, 0x58 }, EventsToSendTests.Queued());
         }
 
         [Fact]

@@ -54,11 +54,12 @@ namespace quaviNex.Tests
         // sends the queue as the Run Event buttons do and waits for the caption
         public static String Send()
         {
+            Func<String> caption = () => Installation.OnUi(() => Installation.Main.Text);
             Form1.SetCapt("");
+            Installation.WaitFor(() => caption() == "");
             Form1.SendWiFi();
-            for (int i = 0; i < 200 && Installation.Main.Text == ""; i++)
-                Thread.Sleep(50);
-            return Installation.Main.Text;
+            Installation.WaitFor(() => caption() != "");
+            return caption();
         }
 
         public void Dispose()

@@ -13,7 +13,7 @@ namespace quaviNex.Tests
         {
             var devices = Installation.Combo("DeviceName");
             var events = Installation.Combo("EventName");
-            Assert.Equal(new object[] { "Programs - P", "Scenes - S", "Living Room" }, devices.Items.Cast<object>());
+            Assert.Equal(new object[] { "Programs - P", "Scenes - S", "Living Room", "External Manager" }, devices.Items.Cast<object>());
 
             devices.SelectedIndex = 2;
             Assert.Equal(new object[] { "Ceiling Light On", "Ceiling Light Off", "Heating On", "Heating Off" }, events.Items.Cast<object>());
