@@ -38,7 +38,6 @@ namespace RalrarenServer
 
         static void Serve(TcpClient client)
         {
-            using (client)
             try
             {
                 NetworkStream stream = client.GetStream();
@@ -52,6 +51,8 @@ namespace RalrarenServer
                 }
                 stream.WriteByte(0x3e);
                 int n = stream.ReadByte();
+                if (n < 0)
+                    return;
                 if (n != 1)     // 1 asks for status; else the byte count of the events that follow
                 {
                     byte[] events = ReadFully(stream, n);
@@ -77,8 +78,16 @@ namespace RalrarenServer
                     Thread.Sleep(1000);
                 }
             }
-            catch (IOException)
+            catch (IOException)     // the client went away
             {
+            }
+            catch (Exception e)     // a bad line in the frames file
+            {
+                Console.Error.WriteLine(e.Message);
+            }
+            finally
+            {
+                client.Close();
             }
         }
 
