@@ -26,13 +26,13 @@ namespace quaviNex.Tests
         [Fact]
         public void CommManagerIsKnownByItsTypeLineAndNamesItsFolderByAddress()
         {
-            String dev = Path.GetTempFileName();
-            File.WriteAllText(dev, "Gate\n0\n254\nCM\n" + new String('\n', 67));
+            String dev = StatusRalrarenTests.DevFile("0\n254\nCM");
             var cm = new StatusCommManager(dev, Form1.enc);
             Assert.True(cm.IsCommManager);
             Assert.Equal("000254", cm.DevAdr);
+            File.Delete(dev);
 
-            File.WriteAllText(dev, "Gate\n12\n3\nRM\n" + new String('\n', 67));
+            dev = StatusRalrarenTests.DevFile("12\n3\nRM");
             cm = new StatusCommManager(dev, Form1.enc);
             Assert.False(cm.IsCommManager);
             Assert.Equal("012003", cm.DevAdr);

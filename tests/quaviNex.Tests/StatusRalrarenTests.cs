@@ -8,10 +8,17 @@ namespace quaviNex.Tests
 {
     public class StatusRalrarenTests
     {
-        static StatusRalraren Decode(String type, params int[] indexAndValue)
+        // a .dev file: name, address high, address low, type, then 67 empty name lines
+        public static String DevFile(String addressAndType)
         {
             String dev = Path.GetTempFileName();
-            File.WriteAllText(dev, "Dev\n0\n1\n" + type + "\n" + new String('\n', 67));
+            File.WriteAllText(dev, "Dev\n" + addressAndType + "\n" + new String('\n', 67));
+            return dev;
+        }
+
+        static StatusRalraren Decode(String type, params int[] indexAndValue)
+        {
+            String dev = DevFile("0\n1\n" + type);
             StatusRalraren device = new StatusRalraren(dev, Form1.enc);
             File.Delete(dev);
             byte[] status = new byte[256];
