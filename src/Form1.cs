@@ -77,7 +77,7 @@ namespace eMobile
 					cnt++;
 				}
 				myStream.Close();
-				EventName.SelectedIndex=0;
+				if (EventName.Items.Count>0) EventName.SelectedIndex=0;
 			}
 			//   Direct command INI
 			if (File.Exists(path+"mobile\\"+Evname+".dxt"))
@@ -92,7 +92,7 @@ namespace eMobile
 					cnt++;
 				}
 				myStream.Close();
-				DirectEvent.SelectedIndex=0;
+				if (DirectEvent.Items.Count>0) DirectEvent.SelectedIndex=0;
 			}
 		}
 		//**************************************************************************
@@ -142,7 +142,7 @@ namespace eMobile
 					cnt++;
 				}
 				myStream.Close();
-				DeviceName.SelectedIndex=0;
+				if (DeviceName.Items.Count>0) DeviceName.SelectedIndex=0;
 				if (EventName.Items.Count>0) EventName.SelectedIndex=0;
 				if (DirectEvent.Items.Count>0) DirectEvent.SelectedIndex=0;
 			}
@@ -165,6 +165,7 @@ namespace eMobile
 			DOWC.Items.Add("Sa");
 			HourC.Items.Add(Any);
 			MinuteC.Items.Add(Any);
+			dateTimePicker1_ValueChanged(null, null);
 			radioButton1.Checked=true;
 		}
 		//**************************************************************************
@@ -183,8 +184,8 @@ namespace eMobile
 				return false;
 			}
 			DevName=DeviceName.Text;
-			if (DevName.IndexOf(" - E")>(DevName.Length-5)) DevName=DevName.Substring(0,DevName.IndexOf(" - E"));
-			if (DevName.IndexOf(" - P")>(DevName.Length-5)) DevName=DevName.Substring(0,DevName.IndexOf(" - P"));
+			if ((DevName.IndexOf(" - E")>=0)&&(DevName.IndexOf(" - E")>(DevName.Length-5))) DevName=DevName.Substring(0,DevName.IndexOf(" - E"));
+			if ((DevName.IndexOf(" - P")>=0)&&(DevName.IndexOf(" - P")>(DevName.Length-5))) DevName=DevName.Substring(0,DevName.IndexOf(" - P"));
 			EvName=DevName+" - "+EventName.Text.Trim();;
 			EvName=EvName.Replace('<','-');
 			EvName=EvName.Replace(':','-');
@@ -246,7 +247,7 @@ namespace eMobile
 		{
 			string EventST;
 			bool FR;
-			DirectEvent.SelectedIndex=EventName.SelectedIndex;
+			DirectEvent.SelectedIndex=(EventName.SelectedIndex<DirectEvent.Items.Count) ? EventName.SelectedIndex : -1;
 			EventST=DeviceName.Text.Trim()+"; "+EventName.Text.Trim();
 			if (radioButton1.Checked == false)
 			{

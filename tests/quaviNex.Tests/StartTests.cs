@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using eMobile;
 using Xunit;
 
@@ -21,6 +22,27 @@ namespace quaviNex.Tests
 
             devices.SelectedIndex = 0;
             Assert.Empty(events.Items.Cast<object>());
+        }
+
+        [Fact]
+        public void EmptyOrMissingEventFilesLeaveNothingToRun()
+        {
+            String path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + "/";
+            Directory.CreateDirectory(path + "mobile");
+            File.WriteAllText(path + "mobile/devices.txt", "");
+            var re = new RunEvent(path, Form1.enc, new String[10]);     // no devices
+            Assert.Empty(((ComboBox)re.Controls["DeviceName"]).Items.Cast<object>());
+
+            File.WriteAllText(path + "mobile/devices.txt", "Empty\nNo Commands\n");
+            File.WriteAllText(path + "mobile/Empty.txt", "");
+            File.WriteAllText(path + "mobile/Empty.dxt", "\n");
+            File.WriteAllText(path + "mobile/No Commands.txt", "On\n");
+            re = new RunEvent(path, Form1.enc, new String[10]);         // "Empty" chosen: no events, no commands
+            Assert.Empty(((ComboBox)re.Controls["EventName"]).Items.Cast<object>());
+            ((ComboBox)re.Controls["DeviceName"]).SelectedIndex = 1;     // an event without its .dxt line
+            Assert.False(re.AppendEventFromRunCommand());
+            Assert.Empty(EventsToSendTests.Queued());
+            Directory.Delete(path, true);
         }
 
         [Fact]
