@@ -58,27 +58,27 @@ namespace TAPI {
       length = BitConverter.ToInt32(structInfo, 12);
       offset = BitConverter.ToInt32(structInfo, 16);
       manufacturer = System.Text.Encoding.Unicode.GetString(structInfo, offset, length);
-      manufacturer = manufacturer.Substring(0, manufacturer.IndexOf('\0'));
+      manufacturer = manufacturer.Split('\0')[0];
 
       length = BitConverter.ToInt32(structInfo, 20);
       offset = BitConverter.ToInt32(structInfo, 24);
       model = System.Text.Encoding.Unicode.GetString(structInfo, offset, length);
-      model = model.Substring(0, model.IndexOf('\0'));
+      model = model.Split('\0')[0];
 
       length = BitConverter.ToInt32(structInfo, 28);
       offset = BitConverter.ToInt32(structInfo, 32);
       revision = System.Text.Encoding.Unicode.GetString(structInfo, offset, length);
-      revision = revision.Substring(0, revision.IndexOf('\0'));
+      revision = revision.Split('\0')[0];
 
       length = BitConverter.ToInt32(structInfo, 36);
       offset = BitConverter.ToInt32(structInfo, 40);
       serialNumber = System.Text.Encoding.Unicode.GetString(structInfo, offset, length);
-      serialNumber = serialNumber.Substring(0, serialNumber.IndexOf('\0'));
+      serialNumber = serialNumber.Split('\0')[0];
 
       length = BitConverter.ToInt32(structInfo, 44);
       offset = BitConverter.ToInt32(structInfo, 48);
       subsciberId = System.Text.Encoding.Unicode.GetString(structInfo, offset, length);
-      subsciberId = subsciberId.Substring(0, subsciberId.IndexOf('\0'));
+      subsciberId = subsciberId.Split('\0')[0];
 
       Tapi.lineClose(hLine);
             Tapi.lineShutdown(hLineApp);

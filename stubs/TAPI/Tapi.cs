@@ -1,5 +1,6 @@
 // Stand-in for the phone's TAPI (cellcore.dll on Windows Mobile): a device API that can't be had here.
-// It stands for one phone line whose identity strings a caller sets; lineGetGeneralInfo lays them out as TAPI does.
+// It stands for one phone line whose identity strings a caller sets; lineGetGeneralInfo lays them out as TAPI does
+// (a null string: a field the phone doesn't report, of size 0).
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -67,13 +68,13 @@ namespace TAPI
             int offset = Marshal.SizeOf(typeof(LINEGENERALINFO));
             int needed = offset;
             foreach (string s in strings)
-                needed += (s.Length + 1) * 2;
+                needed += s == null ? 0 : (s.Length + 1) * 2;
             BitConverter.GetBytes(needed).CopyTo(lpLineGeneralInfo, 4);
             if (BitConverter.ToInt32(lpLineGeneralInfo, 0) < needed)
                 return 0;
             for (int i = 0; i < strings.Length; i++)
             {
-                byte[] text = Encoding.Unicode.GetBytes(strings[i] + "\0");
+                byte[] text = strings[i] == null ? new byte[0] : Encoding.Unicode.GetBytes(strings[i] + "\0");
                 BitConverter.GetBytes(text.Length).CopyTo(lpLineGeneralInfo, 12 + i * 8);
                 BitConverter.GetBytes(offset).CopyTo(lpLineGeneralInfo, 16 + i * 8);
                 text.CopyTo(lpLineGeneralInfo, offset);

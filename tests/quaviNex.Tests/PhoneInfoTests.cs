@@ -17,6 +17,10 @@ namespace quaviNex.Tests
             PhoneInfo.Get(out manufacturer, out model, out revision, out serial, out subscriber);
             Assert.Equal(new[] { "HTC", "Touch Pro2", "", "35391202", "260021234" },
                 new[] { manufacturer, model, revision, serial, subscriber });
+
+            Tapi.SubscriberNumber = null;     // a field the phone doesn't report
+            PhoneInfo.Get(out manufacturer, out model, out revision, out serial, out subscriber);
+            Assert.Equal("", subscriber);
         }
     }
 }
