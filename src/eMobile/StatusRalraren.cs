@@ -422,7 +422,7 @@ namespace eMobile
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
 
                             i = 32;
-                            tmp = GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A], j);
+                            tmp = GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A + 4], j);
                             if ((tmp != AlarmSensorsActive[j + i]) || (init == true))
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
                             i = 40;
@@ -446,7 +446,7 @@ namespace eMobile
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
                             
                             i = 72;
-                            tmp = GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B], j);
+                            tmp = GetInOutValue(CurrentStatus[I_N_OFFSET], j);
                             if ((tmp != AlarmSensorsActive[j + i]) || (init == true))
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
                             
@@ -471,7 +471,7 @@ namespace eMobile
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
 
                             i = 112;
-                            tmp = GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_C], j);
+                            tmp = GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_C + 4], j);
                             if ((tmp != AlarmSensorsActive[j + i]) || (init == true))
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp);
 
@@ -531,15 +531,15 @@ namespace eMobile
                             AlarmSensorsAlarm[j + 72] =
                                 GetInOutValue(CurrentStatus[I_N_OFFSET], j);
                             AlarmSensorsAlarm[j + 80] =
-                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B], j);
+                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_C], j);
                             AlarmSensorsAlarm[j + 88] =
-                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B + 1], j);
+                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_C + 1], j);
                             AlarmSensorsAlarm[j + 96] =
-                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B + 2], j);
+                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_C + 2], j);
                             AlarmSensorsAlarm[j + 104] =
-                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B + 3], j);
+                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_C + 3], j);
                             AlarmSensorsAlarm[j + 112] =
-                                GetInOutValue(CurrentStatus[I_N_OFFSET], j);
+                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_C + 4], j);
                         }
 
                         

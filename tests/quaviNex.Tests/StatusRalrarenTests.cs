@@ -61,6 +61,9 @@ namespace quaviNex.Tests
         {
             StatusRalraren em = Decode("EM", 29, 0x01, 30, 0x80, 31, 0x02);
             Assert.Equal(new[] { 0, 15, 17 }, On(em.AlarmSensorsActive));
+
+            em = Decode("EM", 61, 0x01, 65, 0x02);     // group C's alarm bytes: sensors 80-111, then 112-119
+            Assert.Equal(new[] { 80, 113 }, On(em.AlarmSensorsAlarm));
         }
     }
 }
