@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using eMobile;
 using Xunit;
@@ -45,6 +47,13 @@ namespace quaviNex.Tests
         [Fact]
         public void CalendarSchedulesThePickedDateAndTime()
         {
+            RunEvent fresh = new RunEvent(Installation.DataPath, Form1.enc, new String[10]);     // its picker never changed
+            ((ComboBox)fresh.Controls["DeviceName"]).SelectedIndex = 2;
+            ((RadioButton)fresh.Controls["radioButton2"]).Checked = true;
+            DateTime shown = ((DateTimePicker)fresh.Controls["dateTimePicker1"]).Value;
+            Assert.True(fresh.AppendEventFromRunCommand());
+            Assert.Equal(fresh.EncodeDateTime(shown.Month, shown.Day, 0, shown.Hour, shown.Minute, true), EventsToSendTests.Queued().Skip(7));
+
             EventsToSend.InitEventsToSend();
             Choose("Heating Off");
             ((RadioButton)RE.Controls["radioButton2"]).Checked = true;
@@ -73,6 +82,29 @@ namespace quaviNex.Tests
                 Assert.True(RE.AppendEventFromRunCommand("Living Room - Wall Light On", new byte[] { 0, 1, 1, 1, 1, 0, 0 }, RE.EncodeDateTime(0, 0, 0, 0, 0, false)));
                 Assert.Equal("OK Sending WiFi", StandIn.Send());
                 Assert.Equal("00010101010000000000", server.NextLine());
+            }
+        }
+
+        [Fact]
+        public void StayingForStatusEndsWhenTheServerLeaves()
+        {
+            String frames = Path.GetTempFileName();
+            File.WriteAllText(frames, "zz\n");     // the stand-in ends the connection at this line
+            EventsToSend.InitEventsToSend();
+            RalrarenTCP.SetMode(1);
+            try
+            {
+                using (var server = new StandIn(frames))
+                {
+                    RE.AppendEventFromRunCommand("Living Room - Heating On", new byte[] { 0, 1, 1, 2, 1, 0, 0 }, new byte[3]);
+                    Assert.Equal("OK Sending WiFi", StandIn.Send());
+                    Assert.Equal("00010102010000000000", server.NextLine());
+                }
+            }
+            finally
+            {
+                RalrarenTCP.SetMode(0);
+                File.Delete(frames);
             }
         }
 

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using eMobile;
 using Xunit;
@@ -46,6 +48,35 @@ namespace quaviNex.Tests
                 Assert.NotEqual(2, RalrarenTCP.QueryStatus);
             }
             File.Delete(frames);
+        }
+
+        [Fact]
+        public void AZeroBeforeTheLengthByteAndTheServerLeaving()
+        {
+            TcpListener server = new TcpListener(IPAddress.Loopback, 0);     // a server that sends one frame and leaves
+            server.Start();
+            StandIn.PointProgramAt(((IPEndPoint)server.LocalEndpoint).Port);
+            ClickStatus();
+            using (TcpClient client = server.AcceptTcpClient())
+            {
+                NetworkStream s = client.GetStream();
+                s.Write(new byte[6], 0, 6);
+                for (int i = 0; i < 13; i++)
+                    s.ReadByte();
+                s.WriteByte(0x3e);
+                Assert.Equal(1, s.ReadByte());
+                byte[] frame = new byte[21];
+                frame[1] = 19;          // a zero, then the length
+                frame[3] = 1;           // address 0/1
+                frame[20] = 0x02;       // status byte 18: output 1, the Wall Light
+                s.Write(frame, 0, frame.Length);
+                Installation.WaitFor(() => Line(1) == "Living Room - Wall Light: on");
+            }
+            server.Stop();
+            Assert.Equal("Living Room - Wall Light: on", Line(1));
+            Installation.WaitFor(() => RalrarenTCP.QueryStatus != 2);
+            Installation.WaitFor(() => !RalrarenTCP.TCPPanelEnabled);
+            Assert.False(RalrarenTCP.TCPPanelEnabled);     // the status thread ended, and Status with it
         }
 
         [Fact]

@@ -538,7 +538,7 @@ namespace eMobile
 			else
 			{
 
-                RunQuery.Priority = ThreadPriority.Lowest;
+                if (RunQuery.IsAlive) RunQuery.Priority = ThreadPriority.Lowest;
 				if(QueryStatus<2)
 				{
 					QueryTerminateSend=true;
@@ -733,7 +733,7 @@ namespace eMobile
                                                 }
                                                 count = buf[0];
                                                 if (count == 0)
-                                                    count = stream.Read(buf, 0, 1);
+                                                    count = (stream.Read(buf, 0, 1) == 1) ? buf[0] : 0;
                                                 if (count == 0)
                                                 {
                                                     break;
@@ -745,12 +745,12 @@ namespace eMobile
                                                 {
                                                     QueryReceived();
                                                 }
-                                                else if (reads < 0)
+                                                else if (reads <= 0)
                                                 {
                                                     break;
                                                 }
                                             }
-                                            else if (reads < 0)
+                                            else if (reads <= 0)
                                             {
                                                 break;
                                             }
@@ -1043,11 +1043,11 @@ namespace eMobile
 							                {
 								                QueryReceived();
 							                }
-							                else if (reads < 0)
+							                else if (reads <= 0)
 							                {
 								                break;
 							                }
-						                } else if (count < 0)
+						                } else if (count <= 0)
 						                {
 							                break;
 						                }
