@@ -40,9 +40,9 @@ namespace quaviNex.Tests
         }
 
         // waits for the main window's timer and the status thread
-        public static void WaitFor(Func<bool> done)
+        public static void WaitFor(Func<bool> done, int seconds = 10)
         {
-            for (int i = 0; i < 200 && !done(); i++)
+            for (int i = 0; i < seconds * 20 && !done(); i++)
                 Thread.Sleep(50);
         }
 

@@ -74,8 +74,7 @@ namespace quaviNex.Tests
             }
             server.Stop();
             Assert.Equal("Living Room - Wall Light: on", Line(1));
-            Installation.WaitFor(() => RalrarenTCP.QueryStatus != 2);
-            Installation.WaitFor(() => !RalrarenTCP.TCPPanelEnabled);
+            Installation.WaitFor(() => !RalrarenTCP.TCPPanelEnabled, 20);     // about eight ticks of the query timer
             Assert.False(RalrarenTCP.TCPPanelEnabled);     // the status thread ended, and Status with it
         }
 
