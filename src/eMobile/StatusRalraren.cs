@@ -365,11 +365,11 @@ namespace eMobile
                             Form1.ModifyDrawList(STATUS_INDEX, 1, j + i, tmp);
 
                         i = 16;
-                        tmp = GetInOutValue(CurrentStatus[O_N_OFFSET], j);
+                        tmp = GetInOutValue(CurrentStatus[RM_STATUS_OUT + 2], j);
                         if ((tmp != OutputStates[j + i]) || (init == true))
                             Form1.ModifyDrawList(STATUS_INDEX, 1, j + i, tmp);
 
-                        i = RM_STATUS_LIGHT;
+                        i = 24;
                         tmp = GetInOutValue(CurrentStatus[RM_STATUS_OUT25], j);
                         if ((tmp != OutputStates[j + i]) || (init == true))
                             Form1.ModifyDrawList(STATUS_INDEX, 1, j + i, tmp);
@@ -390,8 +390,8 @@ namespace eMobile
                         OutputStates[j + 8] =
                             GetInOutValue(CurrentStatus[RM_STATUS_OUT+1], j);
                         OutputStates[j + 16] =
-                            GetInOutValue(CurrentStatus[O_N_OFFSET], j);
-                        OutputStates[j + RM_STATUS_LIGHT] =
+                            GetInOutValue(CurrentStatus[RM_STATUS_OUT + 2], j);
+                        OutputStates[j + 24] =
                             GetInOutValue(CurrentStatus[RM_STATUS_OUT25], j);
                         InputStates[j] =
                             GetInOutValue(CurrentStatus[RM_STATUS_IN], j);
@@ -416,7 +416,7 @@ namespace eMobile
                             if ((tmp != AlarmSensorsActive[j + i]) || (init == true))
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
 
-                            i = RM_STATUS_LIGHT;
+                            i = 24;
                             tmp = GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A_ACTIVE + 3], j);
                             if ((tmp != AlarmSensorsActive[j + i]) || (init == true))
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
@@ -431,7 +431,7 @@ namespace eMobile
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
 
                             i = 48;
-                            tmp = GetInOutValue(CurrentStatus[HM_STATUS_OUT], j);
+                            tmp = GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B_ACTIVE + 1], j);
                             if ((tmp != AlarmSensorsActive[j + i]) || (init == true))
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
                             
@@ -446,7 +446,7 @@ namespace eMobile
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
                             
                             i = 72;
-                            tmp = GetInOutValue(CurrentStatus[I_N_OFFSET], j);
+                            tmp = GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B + 4], j);
                             if ((tmp != AlarmSensorsActive[j + i]) || (init == true))
                                 Form1.ModifyDrawList(STATUS_INDEX, 4, j + i, tmp); 
                             
@@ -486,20 +486,20 @@ namespace eMobile
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A_ACTIVE + 1], j);
                             AlarmSensorsActive[j + 16] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A_ACTIVE + 2], j);
-                            AlarmSensorsActive[j + RM_STATUS_LIGHT] =
+                            AlarmSensorsActive[j + 24] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A_ACTIVE + 3], j);
                             AlarmSensorsActive[j + 32] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A + 4], j);
                             AlarmSensorsActive[j + 40] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B_ACTIVE], j);
                             AlarmSensorsActive[j + 48] =
-                                GetInOutValue(CurrentStatus[HM_STATUS_OUT], j);
+                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B_ACTIVE + 1], j);
                             AlarmSensorsActive[j + 56] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B_ACTIVE + 2], j);
                             AlarmSensorsActive[j + 64] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B_ACTIVE + 3], j);
                             AlarmSensorsActive[j + 72] =
-                                GetInOutValue(CurrentStatus[I_N_OFFSET], j);
+                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B + 4], j);
                             AlarmSensorsActive[j + 80] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_C_ACTIVE], j);
                             AlarmSensorsActive[j + 88] =
@@ -516,7 +516,7 @@ namespace eMobile
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A + 1], j);
                             AlarmSensorsAlarm[j + 16] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A + 2], j);
-                            AlarmSensorsAlarm[j + RM_STATUS_LIGHT] =
+                            AlarmSensorsAlarm[j + 24] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A + 3], j);
                             AlarmSensorsAlarm[j + 32] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_A + 4], j);
@@ -529,7 +529,7 @@ namespace eMobile
                             AlarmSensorsAlarm[j + 64] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B + 3], j);
                             AlarmSensorsAlarm[j + 72] =
-                                GetInOutValue(CurrentStatus[I_N_OFFSET], j);
+                                GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_B + 4], j);
                             AlarmSensorsAlarm[j + 80] =
                                 GetInOutValue(CurrentStatus[RM_STATUS_INPUTEXT_C], j);
                             AlarmSensorsAlarm[j + 88] =
