@@ -453,8 +453,8 @@ namespace eMobile
 	        RESP[8] = response[2]^HashTable[6]^HashTable[2];
 	        RESP[9] = response[3]^HashTable[5]^HashTable[4];
 	        RESP[10] = response[4]^HashTable[1]^HashTable[6];
-	        RESP[CLIENT_BSD_REPORT] = response[5]^HashTable[7]^HashTable[3];
-            RESP[CLIENT_BSD_REPORT_END] = 0x0d;
+	        RESP[11] = response[5]^HashTable[7]^HashTable[3];
+            RESP[12] = 0x0d;
             RESP[13] = 0x00;
 
 
@@ -485,11 +485,7 @@ namespace eMobile
 
         static int check_in(String stt, int defaut)
         {
-            double ret;
-            int ret_int;
-            ret = Convert.ToInt32( stt);
-            ret_int = (int)ret;
-            return ret_int;
+            return Convert.ToInt32( stt);
         }
 
 
@@ -778,24 +774,11 @@ namespace eMobile
 
 
                 if (stream != null)
-                    try
-                    {
-                        stream.Close();
-
-                    }
-                    finally
-                    {
-                    }
+                    stream.Close();
                 stream = null;
 
                 if (oSocket != null)
-                    try
-                    {
-                        oSocket.Close();
-                    }
-                    finally
-                    {
-                    }
+                    oSocket.Close();
                 oSocket = null;
                 return;
 
@@ -818,10 +801,7 @@ namespace eMobile
 
         public static void BufferEvents()
         {
-            byte[] e = new byte[256];
-
-
-            e = EventsToSend.AppendEventToWiFiSubmit();
+            byte[] e = EventsToSend.AppendEventToWiFiSubmit();
             EventSize = e[0];
             for (int i = 0; i < EventSize; i++)
                 EventList[i] = e[i + 1];
