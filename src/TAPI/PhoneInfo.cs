@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using TAPI;
 
 namespace TAPI {
     public static class PhoneInfo {
@@ -16,8 +15,7 @@ namespace TAPI {
       exparams.hEvent = System.IntPtr.Zero;
       exparams.hCompletionPort = System.IntPtr.Zero;
 
-            int status = 0;
-            status = Tapi.lineInitializeEx(out hLineApp, System.IntPtr.Zero, System.IntPtr.Zero, null, out cbNumDevs, ref dwAPIVersion, ref exparams);
+            int status = Tapi.lineInitializeEx(out hLineApp, System.IntPtr.Zero, System.IntPtr.Zero, null, out cbNumDevs, ref dwAPIVersion, ref exparams);
             if (status != 0) throw new ApplicationException(string.Format("lineInitializeEx failed!\n\nError Code:{0}", status.ToString()));
 
             int dwAPILowVersion = 0x00010004;

@@ -57,8 +57,7 @@ namespace eMobile
 		//**************************************************************************
 		void LoadEvents(string devname)
 		{
-			string Evname;
-			Evname=devname;
+			string Evname=devname;
 			for (int f=0;f<Asci.Length;f++)
 			  Evname= Evname.Replace(Unicode[f], Asci[f]);
 
@@ -68,13 +67,11 @@ namespace eMobile
 			if (File.Exists(path+"mobile\\"+Evname+".txt"))
 			{
 				System.IO.StreamReader myStream = new System.IO.StreamReader(path+"mobile\\"+Evname+".txt", enc);
-				int cnt=0;
 				while (myStream.Peek()>0)
 				{
 					string str3 = myStream.ReadLine();
 					if (str3.Length>0) EventName.Items.Add(str3);
 					else break;
-					cnt++;
 				}
 				myStream.Close();
 				if (EventName.Items.Count>0) EventName.SelectedIndex=0;
@@ -83,13 +80,11 @@ namespace eMobile
 			if (File.Exists(path+"mobile\\"+Evname+".dxt"))
 			{
 				System.IO.StreamReader myStream = new System.IO.StreamReader(path+"mobile\\"+Evname+".dxt", enc);
-				int cnt=0;
 				while (myStream.Peek()>0)
 				{
 					string str3 = myStream.ReadLine();
 					if (str3.Length>0) DirectEvent.Items.Add(str3);
 					else break;
-					cnt++;
 				}
 				myStream.Close();
 				if (DirectEvent.Items.Count>0) DirectEvent.SelectedIndex=0;
@@ -133,13 +128,11 @@ namespace eMobile
 				EventName.Items.Clear();
 				DirectEvent.Items.Clear();
 				System.IO.StreamReader myStream = new System.IO.StreamReader(path+"mobile\\devices.txt", enc);
-				int cnt=0;
 				while (myStream.Peek()>0)
 				{
 					string str3 = myStream.ReadLine();
 					if (str3.Length>0) DeviceName.Items.Add(str3);
 					else break;
-					cnt++;
 				}
 				myStream.Close();
 				if (DeviceName.Items.Count>0) DeviceName.SelectedIndex=0;
@@ -186,7 +179,7 @@ namespace eMobile
 			DevName=DeviceName.Text;
 			if ((DevName.IndexOf(" - E")>=0)&&(DevName.IndexOf(" - E")>(DevName.Length-5))) DevName=DevName.Substring(0,DevName.IndexOf(" - E"));
 			if ((DevName.IndexOf(" - P")>=0)&&(DevName.IndexOf(" - P")>(DevName.Length-5))) DevName=DevName.Substring(0,DevName.IndexOf(" - P"));
-			EvName=DevName+" - "+EventName.Text.Trim();;
+			EvName=DevName+" - "+EventName.Text.Trim();
 			EvName=EvName.Replace('<','-');
 			EvName=EvName.Replace(':','-');
 			EvName=EvName.Replace('>','-');
@@ -238,9 +231,7 @@ namespace eMobile
 		//**************************************************************************
 		public bool AppendEventFromRunCommand(string name, byte[] evet, byte[] Schedule)  // Run command from other program
 		{
-			bool FR;
-			FR=EventsToSend.AddEventToList(name, evet, Schedule);
-			return FR;
+			return EventsToSend.AddEventToList(name, evet, Schedule);
 		}
 		//**************************************************************************
 		public bool AppendEventFromRunCommand()  // Run command from this program

@@ -110,11 +110,7 @@ namespace eMobile
 
         int check_in(string stt,int defaut)
         {
-            int a;
-            double conv;
-            conv=Convert.ToInt32(stt);
-            a = (int)conv;
-            return a;
+            return Convert.ToInt32(stt);
         }
 
         public void ReadAlarmSensorsNames(String pat)
@@ -597,7 +593,7 @@ namespace eMobile
                     }
                     SensorABSValues[i] = ttmp;
                     SensorTemps[i] = gettemplm(SensorABSValues[i], Calibration[i], 10, VCC);
-                    SensorLights[i] = (double)getlight(SensorABSValues[i]);
+                    SensorLights[i] = getlight(SensorABSValues[i]);
                     SensorPercents[i] = calculate_percent(SensorABSValues[i]);
                 }
 
