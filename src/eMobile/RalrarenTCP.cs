@@ -341,7 +341,7 @@ namespace eMobile
 
                     StreamReader file = new StreamReader(path + "mobile\\tcpdevices.cfg", enc);
 
-                    for (i = 0; i < MAX_SIZE_OF_RALRAREN_DEVS; i++)
+                    for (i = 0; i < MAX_SIZE_OF_RALRAREN_DEVS_TCP; i++)
                     {
                         if (file.Peek() > 0)
                         {

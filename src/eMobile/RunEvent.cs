@@ -253,7 +253,7 @@ namespace eMobile
 			return FR;
 		}
 		//**************************************************************************
-		private void button1_Click(object sender, System.EventArgs e)
+		private void RunEventB_Click(object sender, System.EventArgs e)
 		{
 			AppendEventFromRunCommand();
 			Form1.SendWiFi();
@@ -332,7 +332,7 @@ namespace eMobile
 			linkLabel1.Show();
 		}
 
-		private void button1_Click_1(object sender, System.EventArgs e)
+		private void button1_Click(object sender, System.EventArgs e)
 		{
 			this.Hide();
 		}
@@ -442,7 +442,7 @@ namespace eMobile
 			this.RunEventB.Size = new System.Drawing.Size(241, 40);
 			this.RunEventB.TabIndex = 4;
 			this.RunEventB.Text = "Run Event";
-			this.RunEventB.Click += new System.EventHandler(this.button1_Click);
+			this.RunEventB.Click += new System.EventHandler(this.RunEventB_Click);
 			// 
 			// YearC
 			// 
@@ -577,7 +577,7 @@ namespace eMobile
 			this.button1.Size = new System.Drawing.Size(210, 40);
 			this.button1.TabIndex = 37;
 			this.button1.Text = "Hide";
-			this.button1.Click += new System.EventHandler(this.button1_Click_1);
+			this.button1.Click += new System.EventHandler(this.button1_Click);
 			// 
 			// DirectEvent
 			// 

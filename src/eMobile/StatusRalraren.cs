@@ -584,7 +584,7 @@ namespace eMobile
 
                 for (i = 0; i < sensorsCount; i++)
                 {
-                    int ttmp = ((CurrentStatus[i*2+2] << 8)) + CurrentStatus[i*2+1+2];
+                    int ttmp = ((CurrentStatus[i*2+RM_STATUS_ADC] << 8)) + CurrentStatus[i*2+1+RM_STATUS_ADC];
                     if (SensorABSValues[i] != ttmp)
                     {
                         Form1.ModifyDrawList(STATUS_INDEX, 3, i, tmp);
